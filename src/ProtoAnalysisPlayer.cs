@@ -57,12 +57,13 @@ namespace QuateVia.protobuf.analysis {
 		[ProtoMember(3, IsRequired = false)]
 		public List<ProtoAnalysisVirtualSession> virtualSessions;
 		/// <summary>
-		/// DefaultValue(-1) tells protobuf-net that -1, not 0, is the implicit default, so a
-		/// missing field reads back as -1 and keeps a real 0 distinguishable.
+		/// protobuf-net does not apply DefaultValue when it reads; a missing field keeps the value
+		/// the object was created with, so the initial -1 makes it read back as -1 and keeps a real
+		/// 0 distinguishable.
 		/// </summary>
 		[ProtoMember(4, IsRequired = true)]
 		[DefaultValue(-1)]
-		public int versionCode;
+		public int versionCode = -1;
 		
 		
 		#region IEquatable<ProtoAnalysisSession> Members

@@ -50,6 +50,12 @@ namespace QuateVia.protobuf.analysis.Tests {
 			}
 		}
 
+		[Fact]
+		public void MissingVersionCodeReadsBackAsMinusOne () {
+			Assert.Equal (-1, Decode<ProtoAnalysisSession> (0x08, 0xE8, 0x07, 0x10, 0x02).versionCode);
+			Assert.Equal (0, Decode<ProtoAnalysisSession> (0x08, 0xE8, 0x07, 0x10, 0x02, 0x20, 0x00).versionCode);
+		}
+
 		static void AssertEqualsRule<T> (T record, T same, T other) where T : IEquatable<T> {
 			Assert.True (new List<T> { record }.Contains (same));
 			Assert.False (record.Equals (other));
